@@ -44,11 +44,12 @@ public class MenuScript : MonoBehaviour
             PlayerPrefs.SetString("showPlayer", "Black");
         
         }
+        showPlayer = PlayerPrefs.GetString("showPlayer", showPlayer);
     }
 
     public void IsShowMoerGame()
     {
-     
+        moerGame.SetActive(true);
     }
     
     #region Shop
