@@ -75,6 +75,7 @@ public class GameTests
     private static bool Active(string name) => Find(name) != null;
     private static string TextOf(string path) => Engine.objects.First(o => o.activeInHierarchy && Path(o) == path).GetComponent<Text>().text;
     private static string Path(GameObject o) => o.transform.parent == null ? o.name : Path(o.transform.parent.gameObject) + "/" + o.name;
+    private static string Shown(string item) => string.Join(" ", Find(item).transform.children.Where(t => t.gameObject.activeSelf).Select(t => t.gameObject.name));
     private static SpriteRenderer PlayerRender => Find("Player").GetComponent<SpriteRenderer>();
 
     [Fact]
@@ -146,9 +147,9 @@ public class GameTests
         Assert.All(new[] { "Logo", "PlayButton", "EndlessButton", "MoreGamesButton", "ShopButton" }, n => Assert.False(Active(n)));
         Assert.Equal(new[] { "Black", "Blue", "Blue2", "Blue3", "Orange", "Yellow" },
             Find("ShopMenu").transform.children.Skip(1).Select(t => t.gameObject.name));
-        Assert.Equal("Icon Mark", string.Join(" ", Find("Black").transform.children.Where(t => t.gameObject.activeSelf).Select(t => t.gameObject.name)));
-        Assert.Equal("Icon Lock", string.Join(" ", Find("Blue").transform.children.Where(t => t.gameObject.activeSelf).Select(t => t.gameObject.name)));
-        Assert.Equal("Icon", string.Join(" ", Find("Orange").transform.children.Where(t => t.gameObject.activeSelf).Select(t => t.gameObject.name)));
+        Assert.Equal("Icon Mark", Shown("Black"));
+        Assert.Equal("Icon Lock", Shown("Blue"));
+        Assert.Equal("Icon", Shown("Orange"));
 
         Run("click ShopBackButton");
         Assert.False(Active("ShopMenu"));
@@ -162,7 +163,7 @@ public class GameTests
         Assert.Equal(2, PlayerPrefs.GetInt("Blue"));
         Assert.Equal("Blue", PlayerPrefs.GetString("showPlayer"));
         Assert.Equal(2, PlayerPrefs.GetInt("FirstGame"));
-        Assert.True(Find("Blue").transform.GetChild(1).gameObject.activeSelf);
+        Assert.Equal("Icon Mark", Shown("Blue"));
 
         Run("click ShopBackButton", "click PlayButton");
         Assert.Equal("Blue", Find("Player").GetComponent<Animator>().runtimeAnimatorController.name);
@@ -177,8 +178,8 @@ public class GameTests
         Start("wait 2.1", "click ShopButton", "click Blue3");
         NewRun();
         Start("wait 2.1", "click ShopButton");
-        Assert.True(Find("Blue3").transform.GetChild(1).gameObject.activeSelf);
-        Assert.False(Find("Black").transform.GetChild(1).gameObject.activeSelf);
+        Assert.Equal("Icon Mark", Shown("Blue3"));
+        Assert.Equal("Icon", Shown("Black"));
         Run("click ShopBackButton", "click PlayButton");
         Assert.Equal("Blue3", Find("Player").GetComponent<Animator>().runtimeAnimatorController.name);
     }
