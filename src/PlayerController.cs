@@ -251,8 +251,9 @@ public class PlayerController : MonoBehaviour
             isFh = true;
             isUnbeatable = true;
             UIManager.Instance.PlayGame();
-            // Invulnerability lasts 3 seconds. BitS is called by name, so renaming it breaks this
-            // call. BitS resets shake so the next blink starts at phase 0.
+            // Invulnerability lasts 3 seconds, or to the end of the invincible skill if that is on.
+            // BitS is called by name, so renaming it breaks this call. BitS resets shake so the next
+            // blink starts at phase 0.
             Invoke("BitS",3);
         }
         else
@@ -265,7 +266,7 @@ public class PlayerController : MonoBehaviour
     {
         isFh = false;
         shake = 0;
-        isUnbeatable = false;
+        isUnbeatable = UIManager.Instance.isInvincibleButton;
     }
     /// <summary>
     /// n becomes the alpha, which Color uses in the 0 to 1 range.

@@ -288,7 +288,11 @@ public class UIManager : MonoBehaviour
     }
     public void SpeedButton_OnUp()
     {
-        GameController.Instance.speedMove = 7;
+        // Jumping and death set speedMove to 0, so letting go then leaves the world halted.
+        if (GameController.Instance.speedMove != 0)
+        {
+            GameController.Instance.speedMove = 7;
+        }
     }
     public void NoInvincibleButton()
     {

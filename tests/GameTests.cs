@@ -359,13 +359,16 @@ public class GameTests
     }
 
     [Fact]
-    public void Speed_HoldingRaisesTo15_LettingGoBringsBack7()
+    public void Speed_HoldingRaisesTo15_LettingGoBringsBack7_ButNotInTheAir()
     {
         Play();
         Run("wait 0.3", "down SpeedButton", "wait 0.2");
         Assert.Equal(15, GameController.Instance.speedMove);
         Run("up SpeedButton", "wait 0.05");
         Assert.Equal(7, GameController.Instance.speedMove);
+
+        Run("down SpeedButton", "down JumpArea", "wait 0.1", "up SpeedButton", "wait 0.05");
+        Assert.Equal(0, GameController.Instance.speedMove);
     }
 
     [Fact]
