@@ -16,8 +16,8 @@ public class GameController : MonoBehaviour
     private bool changingBG;
 
 
-    //*****加速系数******//
-    public static int Sc = 20;
+    // Distance that each level adds to the target: level n completes at n * DistancePerLevel.
+    public static int DistancePerLevel = 20;
 
     //*****单例******//
     public static GameController Instance;
@@ -84,7 +84,7 @@ public class GameController : MonoBehaviour
         if (MenuScript.isInfinite==false)
         {
             // Levels 1 to 10 use obstacles1, 11 to 20 use obstacles2, and higher levels use
-            // obstacles. ObactHier must follow the same bands.
+            // obstacles. IsObstacleActive must follow the same bands.
             if (level <= 10)
             {
                 // Rounding a float range gives the end indices half weight. With 3 items, index 0
@@ -126,7 +126,7 @@ public class GameController : MonoBehaviour
                 {
                     // Re-rolls until it finds an inactive obstacle. At least one must be inactive,
                     // or this loop does not exit.
-                    while (ObactHier(
+                    while (IsObstacleActive(
                     random = Mathf.RoundToInt(Random.Range(0f, obstacles1.Length - 1))
 
                     )) ;
@@ -134,7 +134,7 @@ public class GameController : MonoBehaviour
                 }
                 else if (level > 10 && level <= 20)
                 {
-                    while (ObactHier(
+                    while (IsObstacleActive(
                     random = Mathf.RoundToInt(Random.Range(0f, obstacles2.Length - 1))
 
                     )) ;
@@ -142,7 +142,7 @@ public class GameController : MonoBehaviour
                 }
                 else
                 {
-                   while (ObactHier(
+                   while (IsObstacleActive(
                  random = Mathf.RoundToInt(Random.Range(0f, obstacles.Length - 1))
                        
                  )) ;
@@ -151,7 +151,7 @@ public class GameController : MonoBehaviour
             }
             else
             {
-                while (ObactHier(
+                while (IsObstacleActive(
                  random = Mathf.RoundToInt(Random.Range(0f, obstacles.Length - 1))
 
                    )) ;
@@ -168,7 +168,7 @@ public class GameController : MonoBehaviour
     /// Picks the array by the same level rules as Update, so the index is checked in the array it
     /// was drawn from.
     /// </summary>
-    public bool ObactHier(int i)
+    public bool IsObstacleActive(int i)
     {
         if (MenuScript.isInfinite == false)
         {
@@ -264,9 +264,9 @@ public class GameController : MonoBehaviour
 
         if (MenuScript.isInfinite==false)
         {
-            // The check uses the rounded distance. For example, level 3 with Sc 20 completes at
-            // 60.
-            if (trueDistance == level * Sc)
+            // The check uses the rounded distance. For example, level 3 with DistancePerLevel 20
+            // completes at 60.
+            if (trueDistance == level * DistancePerLevel)
             {
                 print("调用");
                 UIManager.Instance.GameComplete(trueDistance);

@@ -132,8 +132,8 @@ public class UIManager : MonoBehaviour
             PlayerPrefs.SetFloat("BestScore", score);
         }
 
-        // Target for the next level, e.g. finishing level 3 shows 4 * Sc.
-        scoreTextNextLevel.text = (lvl + 1) * GameController.Sc + "";
+        // Target for the next level, e.g. finishing level 3 shows 4 * DistancePerLevel.
+        scoreTextNextLevel.text = (lvl + 1) * GameController.DistancePerLevel + "";
         completeMenu.SetActive(true);
     }
 
