@@ -60,7 +60,7 @@ public class GameController : MonoBehaviour
         // Static, so it is reset here at each scene start.
         isComplete = false;
 
-        PlayerController.Instance.BitS();
+        PlayerController.Instance.EndRevive();
 
         level =  PlayerPrefs.GetInt("Level",1);
 

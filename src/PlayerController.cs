@@ -40,7 +40,7 @@ public class PlayerController : MonoBehaviour
 
     public Animator player_blue;
 
-    public static bool isFh;
+    public static bool isReviving;
     public float shake;
     public static bool isUnbeatable;
     public AnimatorOverrideController[] animatorOverrideControllers;
@@ -133,7 +133,7 @@ public class PlayerController : MonoBehaviour
 
         }
 
-        if (isFh)
+        if (isReviving)
         {
             shake += Time.deltaTime;
             // The fractional part of shake hides the sprite in (0.2,0.4) and (0.6,0.8), giving two
@@ -248,13 +248,13 @@ public class PlayerController : MonoBehaviour
             // Scrolling restarts at a fixed 7, not OriginalSpeedMove.
             GameController.Instance.speedMove = 7;
             isDie = false;
-            isFh = true;
+            isReviving = true;
             isUnbeatable = true;
             UIManager.Instance.PlayGame();
             // Invulnerability lasts 3 seconds, or to the end of the invincible skill if that is on.
-            // BitS is called by name, so renaming it breaks this call. BitS resets shake so the next
-            // blink starts at phase 0.
-            Invoke("BitS",3);
+            // EndRevive is called by name, so renaming it breaks this call. EndRevive resets shake so
+            // the next blink starts at phase 0.
+            Invoke("EndRevive",3);
         }
         else
         {
@@ -262,20 +262,20 @@ public class PlayerController : MonoBehaviour
             return;
         }
     }
-    public void BitS()
+    public void EndRevive()
     {
-        isFh = false;
+        isReviving = false;
         shake = 0;
         isUnbeatable = UIManager.Instance.isInvincibleButton;
     }
     /// <summary>
-    /// n becomes the alpha, which Color uses in the 0 to 1 range.
+    /// Color uses the alpha in the 0 to 1 range.
     /// </summary>
-    public void ChangePlayerC(float n)
+    public void ChangePlayerC(float alpha)
     {
        Color tempC = this.gameObject.GetComponent<SpriteRenderer>().color;
         Debug.Log(tempC);
-        tempC.a = n;
+        tempC.a = alpha;
         Debug.Log(tempC);
         this.gameObject.GetComponent<SpriteRenderer>().color = tempC;
 

@@ -318,7 +318,7 @@ public class GameTests
     {
         Play();
         Run("wait 4.5", "click ReviveButton");
-        Assert.True(PlayerRender.enabled || PlayerController.isFh);
+        Assert.True(PlayerRender.enabled || PlayerController.isReviving);
         Assert.Equal(7, GameController.Instance.speedMove);
         Assert.False(Active("GameOverMenu") || Active("Flash") || Active("Black Particle"));
         Assert.True(Active("Score") && Active("PauseButton"));
