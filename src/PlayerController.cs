@@ -208,7 +208,7 @@ public class PlayerController : MonoBehaviour
     #region Video Button
     public void OnClickVideoButton()
     {
-        MonoSingletonBase<ADInterface>.Instance.SendADVideoEvent(ADType.RewardVideoAD, ADSpot.Revive, OnClickBuuton);
+        ADInterface.Instance.SendADVideoEvent(ADType.RewardVideoAD, ADSpot.Revive, OnClickBuuton);
     }
 
     public void OnClickBuuton(bool res)

@@ -114,7 +114,7 @@ public class UIManager : MonoBehaviour
     public void GameComplete(float score)
     {
         // Level is incremented before the screen shows, so a reload starts at the next level.
-        MonoSingletonBase<ADInterface>.Instance.SendADEvent(ADType.SceneVideoAD, ADSpot.Complete);
+        ADInterface.Instance.SendADEvent(ADType.SceneVideoAD, ADSpot.Complete);
         Time.timeScale = 0; // pasue game
         GameController.isComplete = true; // mark level complete
         scoreInGame.SetActive(false);
@@ -140,7 +140,7 @@ public class UIManager : MonoBehaviour
     // Game is over
     public void Over(float score)
     {
-        MonoSingletonBase<ADInterface>.Instance.SendADEvent(ADType.SceneVideoAD, ADSpot.Fail);
+        ADInterface.Instance.SendADEvent(ADType.SceneVideoAD, ADSpot.Fail);
         Time.timeScale = 0; // pause game
         scoreInGame.SetActive(false);
         SpeedSkill.SetActive(false);
@@ -174,7 +174,7 @@ public class UIManager : MonoBehaviour
         }
         else
         {
-            MonoSingletonBase<ADInterface>.Instance.SendADVideoEvent(ADType.RewardVideoAD, ADSpot.Invincible, VideoPass);
+            ADInterface.Instance.SendADVideoEvent(ADType.RewardVideoAD, ADSpot.Invincible, VideoPass);
         }
     }
 
