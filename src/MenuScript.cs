@@ -28,17 +28,17 @@ public class MenuScript : MonoBehaviour
     /// same in both files.
     /// </summary>
     public static string showPlayer = "Black";
-    public static int IsfPlay = 0;
+    public static int firstGame = 0;
     void Start()
     {
-        MonoSingletonBase<ADInterface>.Instance.SendADEvent(ADType.CPAD, ADSpot.Main);
+        ADInterface.Instance.SendADEvent(ADType.CPAD, ADSpot.Main);
         IsShowMoerGame();
         CheckMusicState();
         // A missing FirstGame key reads as 1, so a first launch stores "Black" as owned (2) and
         // selected. Only PlayBtn_Onclick or a finished skin ad sets it to 2; endless play leaves
         // it alone.
-        IsfPlay = PlayerPrefs.GetInt("FirstGame", 1);
-        if (IsfPlay == 1)
+        firstGame = PlayerPrefs.GetInt("FirstGame", 1);
+        if (firstGame == 1)
         {
             PlayerPrefs.SetInt("Black",2);
             PlayerPrefs.SetString("showPlayer", "Black");
@@ -68,11 +68,11 @@ public class MenuScript : MonoBehaviour
     /// Holds the tapped skin until the ad callback arrives. A second tap before the callback
     /// replaces it.
     /// </summary>
-    protected string str;
-    public void ShopItem_OnClick(string str1)
+    protected string skinName;
+    public void ShopItem_OnClick(string skin)
     {
-        str = str1;
-        MonoSingletonBase<ADInterface>.Instance.SendADVideoEvent(ADType.RewardVideoAD, ADSpot.Skin, VideoPass);          
+        skinName = skin;
+        ADInterface.Instance.SendADVideoEvent(ADType.RewardVideoAD, ADSpot.Skin, VideoPass);          
 
 
     }
@@ -85,37 +85,37 @@ public class MenuScript : MonoBehaviour
     {
         if (res)
         {
-            switch (str)
+            switch (skinName)
             {
                 case "Blue":
-                    showPlayer = str;
+                    showPlayer = skinName;
                     // 2 marks the skin as owned, the same value Start writes for "Black".
-                    PlayerPrefs.SetInt(str, 2);
+                    PlayerPrefs.SetInt(skinName, 2);
                     PlayerPrefs.SetString("showPlayer", showPlayer);
                     break;
                 case "Blue2":
-                    showPlayer = str;
-                    PlayerPrefs.SetInt(str, 2);
+                    showPlayer = skinName;
+                    PlayerPrefs.SetInt(skinName, 2);
                     PlayerPrefs.SetString("showPlayer", showPlayer);
                     break;
                 case "Blue3":
-                    showPlayer = str;
-                    PlayerPrefs.SetInt(str, 2);
+                    showPlayer = skinName;
+                    PlayerPrefs.SetInt(skinName, 2);
                     PlayerPrefs.SetString("showPlayer", showPlayer);
                     break;
                 case "Black":
-                    showPlayer = str;
-                    PlayerPrefs.SetInt(str, 2);
+                    showPlayer = skinName;
+                    PlayerPrefs.SetInt(skinName, 2);
                     PlayerPrefs.SetString("showPlayer", showPlayer);
                     break;
                 case "Orange":
-                    showPlayer = str;
-                    PlayerPrefs.SetInt(str, 2);
+                    showPlayer = skinName;
+                    PlayerPrefs.SetInt(skinName, 2);
                     PlayerPrefs.SetString("showPlayer", showPlayer);
                     break;
                 case "Yellow":
-                    showPlayer = str;
-                    PlayerPrefs.SetInt(str, 2);
+                    showPlayer = skinName;
+                    PlayerPrefs.SetInt(skinName, 2);
                     PlayerPrefs.SetString("showPlayer", showPlayer);
                     break;
                 default:
@@ -159,7 +159,7 @@ public class MenuScript : MonoBehaviour
     #region 交叉推广按钮  直接PlatformSetting
     public void OnClickMoerGameButton()
     {
-        MonoSingletonBase<PlatformSetting>.Instance.MoreGame();
+        PlatformSetting.Instance.MoreGame();
     }
     #endregion
     
