@@ -3,23 +3,23 @@ using UnityEngine;
 public class ItemScript : MonoBehaviour
 {
 
-    private GameObject image;
-    private GameObject image2;
+    private GameObject lockImage;
+    private GameObject markImage;
 
 
 	void Awake () {
 
         // Relies on child order: child 2 is the mask that IsShowMask toggles, and child 1 is the
         // selection mark.
-        image = gameObject.transform.GetChild(2).gameObject;
-        image2 = gameObject.transform.GetChild(1).gameObject;
+        lockImage = gameObject.transform.GetChild(2).gameObject;
+        markImage = gameObject.transform.GetChild(1).gameObject;
     }
 
     private void Start()
     {
         if (gameObject.name == "Black")
         {
-            image.SetActive(false);
+            lockImage.SetActive(false);
         }
     }
 
@@ -28,11 +28,11 @@ public class ItemScript : MonoBehaviour
     void Update () {
         if (gameObject.name == MenuScript.showPlayer)
         {
-            image2.SetActive(true);
+            markImage.SetActive(true);
         }
         else
         {
-            image2.SetActive(false);
+            markImage.SetActive(false);
         }
 
         IsShowMask();
@@ -44,11 +44,11 @@ public class ItemScript : MonoBehaviour
         // it.
         if (PlayerPrefs.GetInt(gameObject.name)==2)
         {
-            image.SetActive(false);
+            lockImage.SetActive(false);
         }
         else
         {
-            image.SetActive(true);
+            lockImage.SetActive(true);
         }
     }
 
