@@ -26,7 +26,7 @@ public class UIManager : MonoBehaviour
     public AudioSource hit; // Controls the sound effects when the character is injured
     public AudioSource jump; // Controls the sound effects when the character jump
 
-    private bool IsStart;
+    private bool isSpeedButtonDown;
     private float lastTime;
     public static bool IsVideoInvincible;
     private float currentTime;
@@ -214,8 +214,7 @@ public class UIManager : MonoBehaviour
         currentTime -= Time.deltaTime;
 
         // 更新ui
-        float fillamount = currentTime / coldTime;
-        Mask.fillAmount = fillamount;
+        Mask.fillAmount = currentTime / coldTime;
         // Rounds up, so 3.4 seconds left shows "4" and the last second shows "1", not "0".
         skillCDText.text = ((int)currentTime + 1) + "";
     }
@@ -253,10 +252,10 @@ public class UIManager : MonoBehaviour
     }
 
     //Speedup button
-    public void Speedbutton_OnDown(bool Clic)
+    public void Speedbutton_OnDown(bool isDown)
     {
-        IsStart = Clic;
-        if (IsStart)
+        isSpeedButtonDown = isDown;
+        if (isSpeedButtonDown)
         {
             // The press time starts the hold delay checked in ChangeSpeed.
             lastTime = Time.time;
@@ -270,7 +269,7 @@ public class UIManager : MonoBehaviour
     //Up speed
     private void ChangeSpeed()
     {
-        if (IsStart)
+        if (isSpeedButtonDown)
         {
             // Boost starts only after a hold longer than 0.1 seconds, so taps don't trigger it.
             if (Time.time - lastTime > 0.1f)
