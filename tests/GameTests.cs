@@ -12,8 +12,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job of shared/jobs.md, played through the start as a player would, then the error
-/// paths the jobs rest on.
+/// One test for each thing the game does, played through the start as a player would, then the
+/// error paths those rest on.
 /// </summary>
 public class GameTests
 {
